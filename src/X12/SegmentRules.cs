@@ -1,0 +1,90 @@
+using System;
+using System.Linq;
+
+namespace X12
+{
+    /// <summary>
+    /// Holds one ElementRule per element, built from spec strings like "AN,4/9" or "ID-101,2/2,00".
+    /// </summary>
+    public abstract class SegmentRules
+    {
+        private String tag_  = null;
+        private ElementRule[] rules_ = null;
+
+        public Char ElementSeparator = '*';
+        public Char SegmentTerminator = '~';
+        public Char SubelementSeparator = ':';
+        /// <summary>
+        /// Number of element rules, one for each spec string given to the constructor.
+        /// </summary>
+        public int Count
+        {
+            get { return rules_.Length; }
+        }
+        /// <summary>
+        /// Element numbers are 1-based, so Rule(1) is the first spec string; 0 throws.
+        /// </summary>
+        public ElementRule Rule(int num)
+        {
+            return rules_[num - 1];
+        }
+        
+        public String Tag 
+        { 
+            get { return tag_; }
+        }
+
+        public SegmentRules(String tag, params String[] datalength)
+        {
+            tag_ = tag;
+            rules_ = new ElementRule[datalength.Length];
+            for (int i = 0; i < datalength.Length; i++)
+            {
+                rules_[i] = new ElementRule();
+                // Comma, space and semicolon all separate parts, so "AN 4/9" parses like "AN,4/9";
+                // a doubled separator yields an empty part.
+                String[] da = datalength[i].Split(new Char[] { ',', ' ', ';'});
+                if (da.Length > 0)
+                {
+                    rules_[i].DataType = da[0].Trim();
+                }
+                if (da.Length > 1)
+                {
+                    // "2/15" gives min 2 and max 15; a single number such as "8" sets both min and
+                    // max to 8.
+                    String[] Ra = da[1].Trim().Split(new Char[] { '/' });
+                    if (Ra.Length > 0)
+                    {
+                        // A non-numeric range part throws here, failing the whole constructor.
+                        rules_[i].MinLength = Convert.ToInt32(Ra.First());
+                        rules_[i].MaxLength = Convert.ToInt32(Ra.Last());
+                    }
+                }
+                if (da.Length > 2)
+                {
+                    // The default is kept as text, e.g. "ZZ" from "ID-105,2/2,ZZ".
+                    rules_[i].DefaultValue = da[2];
+                }
+            }
+        }
+
+        /// <summary>
+        /// Like the other setters, num is 1-based and must be within Count.
+        /// </summary>
+        public void SetSubfield(int num, SegmentRules r)
+        {
+            rules_[num-1].SubField = r;
+        }
+
+        public void SetDefault(int num, Object value)
+        {
+            rules_[num-1].DefaultValue = value;
+        }
+
+        public void SetOptionality(int num, String option)
+        {
+            rules_[num-1].Optionality = option;
+        }
+        
+    }
+}

@@ -1,0 +1,24 @@
+namespace X12N
+{
+    public class PERContactInformation : PER
+    {
+        public enum ContactType
+        {
+            ED, // editor contact
+            EM, // electronic mail
+            EX, // telephone extension
+            FX, // fax
+            TE // telephone
+        }
+
+        /// <summary>
+        /// Fixed order: telephone, then fax, then email. If the phone is empty while the fax is
+        /// given, an empty pair is still written for it.
+        /// </summary>
+        public PERContactInformation(string contactName, string phone, string fax, string email)
+        : base("IC", contactName, "TE", phone, "FX", fax, "EM", email)
+        {
+        }
+    }
+
+}
