@@ -21,6 +21,13 @@ namespace X12
     }
 
     /// <summary>
+    /// Non-generic base of the X12N CLM and HL code holders; it has no members of its own.
+    /// </summary>
+    public class Segment
+    {
+    }
+
+    /// <summary>
     /// A segment whose element count, lengths, types and defaults come from the rule class T, which
     /// is built once per instance.
     /// </summary>
