@@ -410,9 +410,9 @@ namespace X12N
                         if (codes.Length > 2) payment_.ProcedureModifier = codes[2];
                         payment_.Charged = Convert.ToSingle(s.Get(1));
                         payment_.Paid = Convert.ToSingle(s.Get(2));
-                        // An empty units element means one unit. Example: an empty element gives
-                        // 1, and "3" gives 3.
-                        payment_.Units = string.IsNullOrEmpty(s.Get(3).Trim()) ? 1 : Convert.ToInt32(s.Get(3));
+                        // The paid units are SVC05; an empty element means one unit. Example: an
+                        // empty element gives 1, and "3" gives 3.
+                        payment_.Units = string.IsNullOrEmpty(s.Get(4).Trim()) ? 1 : Convert.ToInt32(s.Get(4));
                         payment_.CAS = new List<CAS>();
                         payment_.RemarkCodes = new List<string>();
                         if (!string.IsNullOrEmpty(s.Get(5).Trim()))
