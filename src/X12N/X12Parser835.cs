@@ -119,6 +119,7 @@ namespace X12N
         {
             // PDF parsing starts in Claim1, and pdfStep carries over from one page to the next.
             // The details and total flags are reset for each page.
+            Start();
             pdfStep = PdfSteps.Claim1;
             foreach (var page in pages_)
             {
@@ -471,8 +472,7 @@ namespace X12N
 
         public override void Start()
         {
-            // Claims is created here. The PDF constructor does not call Start, so Claims must be
-            // set before ParsePdf adds to it.
+            // Claims is created here; Parse and ParsePdf both call this first.
             Claims = new List<Claim>();
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
@@ -98,6 +99,34 @@ namespace X12N.Tests
             var adjusted = parser.Claims[2];
             Assert.Equal(new[] { "PCN003", "POE", "2026300000009" }, new[] { adjusted.ControlNumber, adjusted.LastName, adjusted.Adjusted });
             Assert.Equal(1, adjusted.Payments.Single().Units);
+        }
+
+        [Fact]
+        public void ParsePdfReadsTheClaimRowsOfEveryPage()
+        {
+            var top = "{0,-15}{1,-14}{2,-20}{3,-12}{4,-11}{5}\n";
+            var amounts = "{0,-5}{1,-11}{2,-11}{3,-10}{4,-10}{5,-14}{6,-9}{7,-8}{8}\n";
+            var head = "REMITTANCE ADVICE\n" + string.Format(top, "ICN", "MEMBER ID", "MEMBER NAME", "BILLED DTE", "P AUTH NO", "PATIENT NUMBER")
+                + string.Format(amounts, "COS", "FROM DTE", "THRU DTE", "BILLED", "ALLOWED", "COPAY/DEDUCT", "PT LIAB", "COB", "TOTAL PAID")
+                + new string('-', 60) + "\n";
+            Func<string, string, string, string, string, string> claim = (icn, name, pcn, billed, paid) =>
+                string.Format(top, icn, "MA" + icn.Substring(3), name, "11/05/2026", "", pcn)
+                + string.Format(amounts, "12", "11/05/2026", "11/05/2026", billed, paid, "0.00", "0.00", "0.00", paid);
+            var pages = new List<string>
+            {
+                head + claim("2026335000001", "DOE, JANE", "PCN001", "150.00", "100.00") + claim("2026335000002", "ROE, RICHARD", "PCN002", "80.00", "0.00"),
+                head + claim("2026335000003", "POE, EDGAR", "PCN003", "75.50", "60.25"),
+            };
+            var parser = new X12Parser835(pages);
+
+            parser.ParsePdf();
+
+            Assert.Equal(new[]
+            {
+                "PCN001|2026335000001|MA6335000001|DOE|JANE|150|100",
+                "PCN002|2026335000002|MA6335000002|ROE|RICHARD|80|0",
+                "PCN003|2026335000003|MA6335000003|POE|EDGAR|75.5|60.25",
+            }, parser.Claims.Select(c => string.Join("|", c.ControlNumber, c.TrackNumber, c.Medicaid, c.LastName, c.FirstName, c.Billed, c.Paid)));
         }
     }
 }
