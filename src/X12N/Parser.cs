@@ -103,11 +103,9 @@ namespace X12N
                         {
                             ratr.Claims.Add(new Claim());
                             ratr.Claims.Last().Segments.Add(claim);
-                            // Collects the segments after the CLP until the segment after the next
-                            // one is a CLP. The segment just before the next claim is therefore
-                            // left out. The loop ignores the SE boundary, so the last claim runs
-                            // into later segments.
-                            for (int j = claim.Index + 1; j < segments_.Count - 1 && segments_[j + 1].Tag != "CLP"; j++)
+                            // Collects the segments after the CLP up to the next CLP or the
+                            // transaction's SE, neither of them included.
+                            for (int j = claim.Index + 1; j < SE.Index && segments_[j].Tag != "CLP"; j++)
                             {
                                 ratr.Claims.Last().Segments.Add(segments_[j]);
                             }
@@ -197,7 +195,7 @@ namespace X12N
                     ProviderId = NM1Q8.Elements[8];
                     var MOA = Segments.Where(s => s.Tag == "MOA").FirstOrDefault(); // reference ids
                     if (MOA != null)
-                        RemarkCodes.AddRange(MOA.Elements.Skip(1).Take(5).Where(s => s != "").ToList());
+                        RemarkCodes.AddRange(MOA.Elements.Skip(2).Take(5).Where(s => s != "").ToList());
 
                     var date232 = Segments.Where(s => s.Tag == "DTM" && s.Elements[0] == "232").FirstOrDefault(); // remittance date
                     var date233 = Segments.Where(s => s.Tag == "DTM" && s.Elements[0] == "233").FirstOrDefault(); // check date

@@ -128,5 +128,39 @@ namespace X12N.Tests
                 "PCN003|2026335000003|MA6335000003|POE|EDGAR|75.5|60.25",
             }, parser.Claims.Select(c => string.Join("|", c.ControlNumber, c.TrackNumber, c.Medicaid, c.LastName, c.FirstName, c.Billed, c.Paid)));
         }
+
+        [Fact]
+        public void ParserFillsRemittanceAdviceList()
+        {
+            var parser = new Parser(Remittance);
+
+            Assert.True(parser.Parse());
+
+            Assert.Equal(new DateTime(2026, 12, 7), parser.RAList.Date);
+            var ts = Assert.Single(parser.RAList.Transactions);
+            Assert.Equal(3, ts.Count);
+            Assert.Equal(480.25f, ts.Amount);
+            Assert.All(ts.Claims, c => Assert.True(c.Parsed));
+            var claim = ts.Claims[0];
+            Assert.Equal(new[] { "PCN001", "Primary", "300", "250.5", "2026335000001", "1234567893", "JANE", "DOE", "MA1234567", "99213" },
+                new[] { claim.PatientControlNumber, claim.ClaimStatus.ToString(), claim.BilledAmount.ToString(), claim.PaidAmount.ToString(), claim.ICN.ToString(), claim.ProviderId, claim.ClientFirstName, claim.ClientLastName, claim.Medicaid, claim.ProcedureCode });
+            Assert.Equal(new[] { new DateTime(2026, 11, 1), new DateTime(2026, 11, 30), new DateTime(2026, 11, 5) }, new[] { claim.StartDate, claim.EndDate, claim.ServiceDate });
+            Assert.Equal(new[] { "MA130", "N14" }, claim.RemarkCodes);
+            Assert.Equal(new[] { "CO*45*30**253*20" }, claim.ClaimAdjustmentValues);
+            Assert.Equal(new[] { "N130", "M80" }, claim.LQList);
+            Assert.Equal(Parser.Claim.Statuses.Denied, ts.Claims[1].ClaimStatus);
+            Assert.Equal(new[] { "LQ M80", "DTM 20261107", "DTM 20261108" }, ts.Claims.Select(c => c.Segments.Last().Tag + " " + c.Segments.Last().Elements[1]));
+        }
+
+        [Fact]
+        public void ParserKeepsIncompleteClaimsUnparsedAndNeedsAnIsa()
+        {
+            var parser = new Parser(Remittance.Replace("DTM*232*20261107~", "").Replace("NM1*QC*1*POE*EDGAR****MR*MA5555555~", ""));
+
+            Assert.True(parser.Parse());
+            Assert.Equal(new[] { true, false, false }, parser.RAList.Transactions.Single().Claims.Select(c => c.Parsed));
+
+            Assert.False(new Parser(Remittance.Replace("ISA*", "IXA*")).Parse());
+        }
     }
 }
