@@ -99,7 +99,7 @@ namespace X12N
         public class Segment
         {
             /// <summary>
-            /// Returns null for non-DTP segments. Otherwise splits the second element on "-", so
+            /// Returns null for non-DTP segments. Otherwise splits the third element on "-", so
             /// "20200101-20201231" yields two dates; a malformed date throws.
             /// </summary>
             public DateTime?[] GetDTP
@@ -110,7 +110,7 @@ namespace X12N
                         return null;
 
                     var rootName = Get(0);
-                    var option = Get(1).Split(new[] { "-" }, StringSplitOptions.RemoveEmptyEntries);
+                    var option = Get(2).Split(new[] { "-" }, StringSplitOptions.RemoveEmptyEntries);
                     var list = option.Select(v => (DateTime?)DateTime.ParseExact(v, "yyyyMMdd", null)).ToArray();
                     return list;
                 }

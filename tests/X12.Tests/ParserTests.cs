@@ -24,6 +24,27 @@ namespace X12N.Tests
             + "SE*36*0001~GE*1*1~IEA*1*000000001~";
 
         [Fact]
+        public void X12ParserSplitsTransactionsAndReadsElements()
+        {
+            var text = Isa
+                + "GS*HB*PAYERID*PROVIDERID*20261201*1200*1*X*005010X279A1~ST*835*0001~BPR*I*12.345~SE*3*0001~\n"
+                + "NTE*OUTSIDE~ST*271*0002~DTP*307*RD8*20261101-20261231~DTP*472*D8*20261105~SE*4*0002~GE*2*1~IEA*1*000000001~";
+
+            var parser = new X12Parser(text);
+
+            Assert.Equal(new DateTime(2026, 12, 1), parser.GSDate);
+            Assert.Equal("000000001", parser.ISA.Get(12));
+            Assert.Equal("HB", parser.GS.Get(0));
+            Assert.Equal(new[] { "835", "271" }, parser.Transactions.Select(t => t.Type));
+            Assert.Equal(new[] { "ST", "BPR", "SE" }, parser.Transactions[0].Segments.Select(s => s.Tag));
+            Assert.Equal(new[] { "ST", "DTP", "DTP", "SE" }, parser.Transactions[1].Segments.Select(s => s.Tag));
+            Assert.Equal(12.35f, parser.Transactions[0].Segments[1].GetFloat(1));
+            Assert.Equal(new DateTime?[] { new DateTime(2026, 11, 1), new DateTime(2026, 12, 31) }, parser.Transactions[1].Segments[1].GetDTP);
+            Assert.Equal(new DateTime?[] { new DateTime(2026, 11, 5) }, parser.Transactions[1].Segments[2].GetDTP);
+            Assert.Null(parser.Transactions[1].Segments[0].GetDTP);
+        }
+
+        [Fact]
         public void Parser271ReadsClientsWithTheirBenefits()
         {
             var text = Isa
