@@ -709,9 +709,8 @@ namespace X12
         public static ISegment Create(CodeType type, params string[] codes)
         {
             var seg = new Segment<HIDiagnosis>();
-            // The limit uses the full code count, but only the first twelve are set. More than
-            // twelve codes makes the limit exceed the element count, and asText then throws.
-            seg.LimitedCount = codes.Length;
+            // Only the first twelve codes are set, so the limit is at most twelve.
+            seg.LimitedCount = Math.Min(codes.Length, 12);
 
             for (int i = 0; i < codes.Length && i < 12; i++)
             {

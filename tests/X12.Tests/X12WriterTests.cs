@@ -95,5 +95,15 @@ namespace X12.Tests
             foreach (var e in expected)
                 Assert.Equal(e.Item2, e.Item1.asText);
         }
+
+        [Fact]
+        public void DiagnosisKeepsTheFirstTwelveCodes()
+        {
+            var codes = Enumerable.Range(1, 13).Select(i => "A" + i).ToArray();
+
+            var hi = HIDiagnosis.Create(HIDiagnosis.CodeType.ICD10, codes);
+
+            Assert.Equal("HI*ABK:A1*" + string.Join("*", codes.Skip(1).Take(11).Select(c => "ABF:" + c)), hi.asText);
+        }
     }
 }
