@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -116,7 +117,8 @@ namespace X12
 
         /// <summary>
         /// Turns one value into text by the rule's data type. An unrecognised type, and any type
-        /// not starting with "N", falls through to plain text trimming.
+        /// not starting with "N", falls through to plain text trimming, where an empty value stays
+        /// empty. Numbers are written with a period decimal, whatever the current culture.
         /// </summary>
         public static string ConvertElement(Object value, ElementRule et)
         {
@@ -201,13 +203,14 @@ namespace X12
             {
                 // Real values keep their decimal text as given, so 12.5 gives "12.5". The padding
                 // and cut treat the text as digits only, so a long fraction is cut on the right.
-                txt = value == null ? "0" : Convert.ToString(value);
+                txt = value == null ? "0" : Convert.ToString(value, CultureInfo.InvariantCulture);
                 txt = trim_numeric(txt, et.MinLength, et.MaxLength);
             }
             else
             {
                 txt = value == null ? "" : Convert.ToString(value);
-                txt = trim(txt, et.MinLength, et.MaxLength);
+                if (txt != "")
+                    txt = trim(txt, et.MinLength, et.MaxLength);
             }
             return txt;
         }
@@ -400,8 +403,9 @@ namespace X12
 
         public static ISegment Create(string contactName, string phone, string fax, string email)
         {
-            // The contact slots are written in a fixed order: telephone, then fax, then e-mail.
-            return PER.Create<ContactInfo>("IC", contactName, "TE", phone, "FX", fax, "EM", email);
+            // The contact slots are written in a fixed order: telephone, then fax, then e-mail. An
+            // empty fax or e-mail leaves its slot's qualifier empty too.
+            return PER.Create<ContactInfo>("IC", contactName, "TE", phone, String.IsNullOrEmpty(fax) ? "" : "FX", fax, String.IsNullOrEmpty(email) ? "" : "EM", email);
         }
 
         public ContactInfo()
@@ -643,7 +647,7 @@ namespace X12
             // stored as float text, with no fixed number of decimals.
             return new Segment<CLM>(
                 1, uid,
-                2, amount.ToString(),
+                2, amount.ToString(CultureInfo.InvariantCulture),
                 5, new object[] { place, "B" , ((int)type).ToString() },
                 7, code
              );

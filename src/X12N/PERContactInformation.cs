@@ -13,10 +13,10 @@ namespace X12N
 
         /// <summary>
         /// Fixed order: telephone, then fax, then email. If the phone is empty while the fax is
-        /// given, an empty pair is still written for it.
+        /// given, an empty pair is still written for it; an empty fax or email writes no qualifier.
         /// </summary>
         public PERContactInformation(string contactName, string phone, string fax, string email)
-        : base("IC", contactName, "TE", phone, "FX", fax, "EM", email)
+        : base("IC", contactName, "TE", phone, string.IsNullOrEmpty(fax) ? "" : "FX", fax, string.IsNullOrEmpty(email) ? "" : "EM", email)
         {
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace X12N
 {
@@ -15,8 +16,8 @@ namespace X12N
             var mods = modifiers.Trim().Split(new char[] { ',', ' ', ';' }, System.StringSplitOptions.RemoveEmptyEntries);
             if (mods.Length > 0)
                 pc += subelementSeparator + String.Join(subelementSeparator + "", mods);
-            // The amount uses float.ToString with the current culture.
-            Set(1, pc, 2, amount.ToString(), 3, "UN", 4, units.ToString(), 5, placeOfServices, 7, diagnosisPointers);
+            // The amount is written with a period decimal, whatever the current culture.
+            Set(1, pc, 2, amount.ToString(CultureInfo.InvariantCulture), 3, "UN", 4, units.ToString(), 5, placeOfServices, 7, diagnosisPointers);
         }
     }
 

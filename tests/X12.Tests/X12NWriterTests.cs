@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using X12.Tests;
 using Xunit;
 
 namespace X12N.Tests
@@ -41,6 +42,7 @@ namespace X12N.Tests
         [Fact]
         public void SegmentsWriteTheirElementsWithoutTrailingEmpties()
         {
+            using var culture = new CommaCulture();
             var segments = new Segment[]
             {
                 new NM1("PR", false, "STATE MEDICAID", "ANN", "B", "DR", "", "PI", "PAYER1"),
@@ -57,7 +59,7 @@ namespace X12N.Tests
                 new PRV("207Q00000X"),
                 new REF("EI", "123456789"),
                 new SBR(SBR.PayerResponsibility.S, false),
-                new SV1(':', "HC", "99213", 2, "25;59", 150f, "11", "1:2"),
+                new SV1(':', "HC", "99213", 2, "25;59", 150.5f, "11", "1:2"),
                 new TRN("REQ1", "1512345678", "ID2"),
             };
 
@@ -65,7 +67,7 @@ namespace X12N.Tests
             {
                 "NM1*PR*2*STATE MEDICAID*****PI*PAYER1",
                 "PER*IC*ANN*TE*2175550100",
-                "PER*IC*ANN*TE**FX*2175550199*EM",
+                "PER*IC*ANN*TE**FX*2175550199",
                 "N3*12 ELM STREET",
                 "N4*SPRINGFIELD*IL*627011234",
                 "DMG*D8*19800115*M",
@@ -77,7 +79,7 @@ namespace X12N.Tests
                 "PRV*BI*PXC*207Q00000X",
                 "REF*EI*123456789",
                 "SBR*S********MC",
-                "SV1*HC:99213:25:59*150*UN*2*11**1:2",
+                "SV1*HC:99213:25:59*150.5*UN*2*11**1:2",
                 "TRN*1*REQ1*1512345678*ID2",
             }, segments.Select(s => s.ToText('*')));
         }

@@ -66,6 +66,7 @@ namespace X12.Tests
         [Fact]
         public void ClaimSegmentBuildersWriteTheirElements()
         {
+            using var culture = new CommaCulture();
             var expected = new[]
             {
                 new Tuple<ISegment, string>(new Segment<BHT>(3, "REF1", 4, new DateTime(2026, 12, 1), 5, new TimeSpan(9, 30, 15)), "BHT*0019*00*REF1*20261201*093015*CH"),
@@ -74,7 +75,7 @@ namespace X12.Tests
                 new Tuple<ISegment, string>(PayerName.Create("STATE MEDICAID", "PAYER1"), "NM1*PR*2*STATE MEDICAID*****PI*PAYER1"),
                 new Tuple<ISegment, string>(BillingProvider.Create("NORTH CLINIC", "1234567893"), "NM1*85*2*NORTH CLINIC*****XX*1234567893"),
                 new Tuple<ISegment, string>(SubscriberName.Create("DOE", "JANE", "Q", "MA1234567"), "NM1*IL*1*DOE*JANE*Q***MI*MA1234567"),
-                new Tuple<ISegment, string>(ContactInfo.Create("ANN", "2175550100", "", "ann@example.org"), "PER*IC*ANN*TE*2175550100*FX**EM*ann@example.org"),
+                new Tuple<ISegment, string>(ContactInfo.Create("ANN", "2175550100", "", "ann@example.org"), "PER*IC*ANN*TE*2175550100***EM*ann@example.org"),
                 new Tuple<ISegment, string>(new Segment<BillingHierarchial>(1, "1"), "HL*1**20*1"),
                 new Tuple<ISegment, string>(new Segment<SubscriberHierarchial>(1, "2"), "HL*2*1*22*0"),
                 new Tuple<ISegment, string>(REF.Create("EI", "123456789"), "REF*EI*123456789"),
@@ -82,11 +83,12 @@ namespace X12.Tests
                 new Tuple<ISegment, string>(N3.Create<BillingProviderAddress>("12 ELM STREET", "SUITE 4"), "N3*12 ELM STREET*SUITE 4"),
                 new Tuple<ISegment, string>(N4.Create<SubscriberCityStateZip>("SPRINGFIELD", "IL", "62701-1234"), "N4*SPRINGFIELD*IL*627011234"),
                 new Tuple<ISegment, string>(SubscriberInformation.Create('P', true, "GRP1", "", ""), "SBR*P*18*GRP1******MC"),
+                new Tuple<ISegment, string>(SubscriberInformation.Create('S', false, "GRP1", "", ""), "SBR*S**GRP1******MC"),
                 new Tuple<ISegment, string>(Demographics.Create(new DateTime(1980, 1, 15), "F"), "DMG*D8*19800115*F"),
                 new Tuple<ISegment, string>(CLM.Create("PCN1", 150.5f, "11", CLM.Type.Replacement, CLM.AcceptCode.A), "CLM*PCN1*150.5***11:B:7*Y*A*Y*Y*P"),
                 new Tuple<ISegment, string>(CRC.Create("ZZ", "Y", "01", "02"), "CRC*ZZ*Y*01"),
                 new Tuple<ISegment, string>(HIDiagnosis.Create(HIDiagnosis.CodeType.ICD10, "E11.9", "I10"), "HI*ABK:E119*ABF:I10"),
-                new Tuple<ISegment, string>(ProfessionalService.Create("HC", "99213", 2, "25, 59", 150f), "SV1*HC:99213:25:59*150*UN*2*99**1"),
+                new Tuple<ISegment, string>(ProfessionalService.Create("HC", "99213", 2, "25, 59", 150.5f), "SV1*HC:99213:25:59*150.5*UN*2*99**1"),
                 new Tuple<ISegment, string>(DTP.Create("472", DTP.Format.RD8, new DateTime(2026, 11, 1), new DateTime(2026, 11, 30)), "DTP*472*RD8*20261101-20261130"),
                 new Tuple<ISegment, string>(LineNumber.Create(3), "LX*3"),
                 new Tuple<ISegment, string>(AMT.Create("F5", 12.5f), "AMT*F5*12.5*"),
