@@ -1,6 +1,7 @@
 using X12;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace X12N
@@ -95,7 +96,7 @@ namespace X12N
 
                         // TS3 element 5 holds the amount and element 4 the count. A missing TS3
                         // throws, and that exception is not caught in Parse.
-                        ratr.Amount += (float)System.Math.Round(System.Convert.ToSingle(TS3.Elements[4]), 2);
+                        ratr.Amount += (float)System.Math.Round(System.Convert.ToSingle(TS3.Elements[4], CultureInfo.InvariantCulture), 2);
                         ratr.Count += System.Convert.ToInt32(TS3.Elements[3]);
 
                         var claims = FindSegments("CLP", 0, segranges);
@@ -111,7 +112,7 @@ namespace X12N
                             }
                             // Claim.Parse swallows its own errors. A malformed claim stays in the
                             // list with Parsed set to false.
-                            ratr.Claims.Last().Parse();
+                            ratr.Claims.Last().Parse(SubElementSeparator);
                         }
                         RAList.Transactions.Add(ratr);
                     }
@@ -171,7 +172,7 @@ namespace X12N
             /// Fills the claim fields from its segments. On any missing segment or bad value it
             /// sets Parsed to false, and fields assigned before the failure keep their values.
             /// </summary>
-            public void Parse()
+            public void Parse(char subElementSeparator = ':')
             {
                 try
                 {
@@ -181,8 +182,8 @@ namespace X12N
                     // The status code is cast directly to the enum. Codes with no named member,
                     // such as 19, remain plain numeric values.
                     ClaimStatus = (Statuses)(Convert.ToInt32(CLP.Elements[1]));
-                    BilledAmount = Convert.ToSingle(CLP.Elements[2]);
-                    PaidAmount = Convert.ToSingle(CLP.Elements[3]);
+                    BilledAmount = Convert.ToSingle(CLP.Elements[2], CultureInfo.InvariantCulture);
+                    PaidAmount = Convert.ToSingle(CLP.Elements[3], CultureInfo.InvariantCulture);
                     // CLP07 must be purely numeric and fit in a long, or the claim fails to parse.
                     ICN = Convert.ToInt64(CLP.Elements[6]);
                     var NM1QC = Segments.Where(s => s.Tag == "NM1" && s.Elements[0] == "QC").FirstOrDefault(); // Patient
@@ -218,9 +219,9 @@ namespace X12N
                     var LQSegments = Segments.Where(s => s.Tag == "LQ").ToList();
                     LQList = LQSegments.Select(s => s.Elements[1]).ToList();
 
-                    // Takes the part after the first ':' in SVC01 from the first SVC only. A
-                    // composite with no ':' throws, and the claim fails.
-                    ProcedureCode = SVC.Select(s => s.Elements[0].Split(new char[] { ':' })[1]).FirstOrDefault();
+                    // Takes the part after the first sub-element separator in SVC01 from the first
+                    // SVC only. A composite with no separator throws, and the claim fails.
+                    ProcedureCode = SVC.Select(s => s.Elements[0].Split(new char[] { subElementSeparator })[1]).FirstOrDefault();
 
                     Parsed = true;
                 }

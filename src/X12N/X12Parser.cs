@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace X12N
@@ -128,8 +129,9 @@ namespace X12N
             }
             public float GetFloat(int index)
             {
-                // Rounds to two decimals; empty or non-numeric text throws.
-                return (float)Math.Round(Convert.ToSingle(Get(index)), 2);
+                // Reads a period decimal and rounds to two decimals; empty or non-numeric text
+                // throws.
+                return (float)Math.Round(Convert.ToSingle(Get(index), CultureInfo.InvariantCulture), 2);
             }
             /// <summary>
             /// Past the end returns an empty string, so short segments read as blanks.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace X12N
@@ -222,8 +223,8 @@ namespace X12N
             {
                 // The row after the claim header row supplies the billed and total paid columns. A
                 // non-numeric value throws.
-                claim_.Billed = Convert.ToSingle(GetHeader2Value(line, Header2[3]));
-                claim_.Paid = Convert.ToSingle(GetHeader2Value(line, Header2[8]));
+                claim_.Billed = Convert.ToSingle(GetHeader2Value(line, Header2[3]), CultureInfo.InvariantCulture);
+                claim_.Paid = Convert.ToSingle(GetHeader2Value(line, Header2[8]), CultureInfo.InvariantCulture);
                 pdfStep = PdfSteps.HeaderEobs;
             }
             else if (pdfStep == PdfSteps.HeaderEobs)
@@ -340,7 +341,7 @@ namespace X12N
                 // BPR is used for the total only when it is an "I" payment sent as "ACH" and comes
                 // before any CLP, since step_ leaves None at the first claim and never returns to
                 // it. The amount is rounded to two decimals.
-                TotalAmount = (float)Math.Round(Convert.ToSingle(s.Get(1)),2);
+                TotalAmount = (float)Math.Round(Convert.ToSingle(s.Get(1), CultureInfo.InvariantCulture),2);
             }
             else if (s.Tag == "DTM" && (step_ == Step.None) && (s.Get(0) == "405"))
             {
@@ -358,8 +359,8 @@ namespace X12N
                 {
                     ControlNumber = s.Get(0),
                     Status = (Claim.Statuses)Convert.ToInt32(s.Get(1)),
-                    Billed = (float)Math.Round(Convert.ToSingle(s.Get(2)), 2),
-                    Paid = (float)Math.Round(Convert.ToSingle(s.Get(3)), 2),
+                    Billed = (float)Math.Round(Convert.ToSingle(s.Get(2), CultureInfo.InvariantCulture), 2),
+                    Paid = (float)Math.Round(Convert.ToSingle(s.Get(3), CultureInfo.InvariantCulture), 2),
                     TrackNumber = s.Get(6)
                 };
                 Claims.Add(claim_);
@@ -409,8 +410,8 @@ namespace X12N
                         // code and index 2 the first modifier. Any further modifiers are ignored.
                         payment_.ProcedureCode = codes[1];
                         if (codes.Length > 2) payment_.ProcedureModifier = codes[2];
-                        payment_.Charged = Convert.ToSingle(s.Get(1));
-                        payment_.Paid = Convert.ToSingle(s.Get(2));
+                        payment_.Charged = Convert.ToSingle(s.Get(1), CultureInfo.InvariantCulture);
+                        payment_.Paid = Convert.ToSingle(s.Get(2), CultureInfo.InvariantCulture);
                         // The paid units are SVC05; an empty element means one unit. Example: an
                         // empty element gives 1, and "3" gives 3.
                         payment_.Units = string.IsNullOrEmpty(s.Get(4).Trim()) ? 1 : Convert.ToInt32(s.Get(4));
@@ -453,7 +454,7 @@ namespace X12N
                                 payment_.CAS.Add(new CAS()
                                 {
                                     Reason = reason,
-                                    Amount = Convert.ToSingle(amount)
+                                    Amount = Convert.ToSingle(amount, CultureInfo.InvariantCulture)
                                 });
                             }
                         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using X12.Tests;
 using Xunit;
 
 namespace X12N.Tests
@@ -15,7 +16,7 @@ namespace X12N.Tests
             + "DTM*405*20261201~N1*PR*STATE MEDICAID~LX*1~TS3*1234567893*11*20261231*3*480.25~\n"
             + "CLP*PCN001*1*300*250.5**MC*2026335000001~NM1*QC*1*DOE*JANE*Q***MR*MA1234567~NM1*82*1*SMITH*ANN****XX*1234567893~\n"
             + "MOA*0*5*MA130*N14~DTM*232*20261101~DTM*233*20261130~\n"
-            + "SVC*HC:99213:25*150*100**2*HC:99214*3~DTM*472*20261105~CAS*CO*45*30**253*20~REF*6R*LINE1~LQ*HE*N130~\n"
+            + "SVC*HC:99213:25*150.5*100**2*HC:99214*3~DTM*472*20261105~CAS*CO*45*30.5**253*20~REF*6R*LINE1~LQ*HE*N130~\n"
             + "SVC*HC:97110:GP*150*150.5~DTM*472*20261106~LQ*HE*M80~\n"
             + "CLP*PCN002*4*100*0**MC*2026335000002~NM1*QC*1*ROE*RICHARD****MR*MA7654321~NM1*82*1*SMITH*ANN****XX*1234567893~\n"
             + "DTM*232*20261107~DTM*233*20261107~SVC*HC:99212*100*0**1~DTM*472*20261107~\n"
@@ -38,7 +39,8 @@ namespace X12N.Tests
             Assert.Equal(new[] { "835", "271" }, parser.Transactions.Select(t => t.Type));
             Assert.Equal(new[] { "ST", "BPR", "SE" }, parser.Transactions[0].Segments.Select(s => s.Tag));
             Assert.Equal(new[] { "ST", "DTP", "DTP", "SE" }, parser.Transactions[1].Segments.Select(s => s.Tag));
-            Assert.Equal(12.35f, parser.Transactions[0].Segments[1].GetFloat(1));
+            using (new CommaCulture())
+                Assert.Equal(12.35f, parser.Transactions[0].Segments[1].GetFloat(1));
             Assert.Equal(new DateTime?[] { new DateTime(2026, 11, 1), new DateTime(2026, 12, 31) }, parser.Transactions[1].Segments[1].GetDTP);
             Assert.Equal(new DateTime?[] { new DateTime(2026, 11, 5) }, parser.Transactions[1].Segments[2].GetDTP);
             Assert.Null(parser.Transactions[1].Segments[0].GetDTP);
@@ -87,7 +89,8 @@ namespace X12N.Tests
         {
             var parser = new X12Parser835(Remittance);
 
-            parser.Parse();
+            using (new CommaCulture())
+                parser.Parse();
 
             Assert.Equal(350.5f, parser.TotalAmount);
             Assert.Equal(new DateTime(2026, 12, 1), parser.ProductionDate);
@@ -100,10 +103,10 @@ namespace X12N.Tests
             Assert.Equal(2, paid.Payments.Count);
             var line = paid.Payments[0];
             Assert.Equal(new[] { "99213", "25", "99214", null, "LINE1" }, new[] { line.ProcedureCode, line.ProcedureModifier, line.OriginalProcedureCode, line.OriginalProcedureModifier, line.LineControl });
-            Assert.Equal(new float?[] { 150f, 100f }, new[] { line.Charged, line.Paid });
+            Assert.Equal(new float?[] { 150.5f, 100f }, new[] { line.Charged, line.Paid });
             Assert.Equal(new[] { 2, 3 }, new[] { line.Units, line.OriginalUnits });
             Assert.Equal(new DateTime(2026, 11, 5), line.Date);
-            Assert.Equal(new[] { "45:30", "253:20" }, line.CAS.Select(c => c.Reason + ":" + c.Amount));
+            Assert.Equal(new[] { "45:30.5", "253:20" }, line.CAS.Select(c => c.Reason + ":" + c.Amount));
             Assert.Equal(new[] { "N130" }, line.RemarkCodes);
             line = paid.Payments[1];
             Assert.Equal(new[] { "97110", "GP" }, new[] { line.ProcedureCode, line.ProcedureModifier });
@@ -140,7 +143,8 @@ namespace X12N.Tests
             };
             var parser = new X12Parser835(pages);
 
-            parser.ParsePdf();
+            using (new CommaCulture())
+                parser.ParsePdf();
 
             Assert.Equal(new[]
             {
@@ -155,7 +159,8 @@ namespace X12N.Tests
         {
             var parser = new Parser(Remittance);
 
-            Assert.True(parser.Parse());
+            using (new CommaCulture())
+                Assert.True(parser.Parse());
 
             Assert.Equal(new DateTime(2026, 12, 7), parser.RAList.Date);
             var ts = Assert.Single(parser.RAList.Transactions);
@@ -167,7 +172,7 @@ namespace X12N.Tests
                 new[] { claim.PatientControlNumber, claim.ClaimStatus.ToString(), claim.BilledAmount.ToString(), claim.PaidAmount.ToString(), claim.ICN.ToString(), claim.ProviderId, claim.ClientFirstName, claim.ClientLastName, claim.Medicaid, claim.ProcedureCode });
             Assert.Equal(new[] { new DateTime(2026, 11, 1), new DateTime(2026, 11, 30), new DateTime(2026, 11, 5) }, new[] { claim.StartDate, claim.EndDate, claim.ServiceDate });
             Assert.Equal(new[] { "MA130", "N14" }, claim.RemarkCodes);
-            Assert.Equal(new[] { "CO*45*30**253*20" }, claim.ClaimAdjustmentValues);
+            Assert.Equal(new[] { "CO*45*30.5**253*20" }, claim.ClaimAdjustmentValues);
             Assert.Equal(new[] { "N130", "M80" }, claim.LQList);
             Assert.Equal(Parser.Claim.Statuses.Denied, ts.Claims[1].ClaimStatus);
             Assert.Equal(new[] { "LQ M80", "DTM 20261107", "DTM 20261108" }, ts.Claims.Select(c => c.Segments.Last().Tag + " " + c.Segments.Last().Elements[1]));
@@ -180,6 +185,10 @@ namespace X12N.Tests
 
             Assert.True(parser.Parse());
             Assert.Equal(new[] { true, false, false }, parser.RAList.Transactions.Single().Claims.Select(c => c.Parsed));
+
+            parser = new Parser(Remittance.Replace(':', '>'));
+            Assert.True(parser.Parse());
+            Assert.Equal(new[] { "99213", "99212", "97110" }, parser.RAList.Transactions.Single().Claims.Select(c => c.ProcedureCode));
 
             Assert.False(new Parser(Remittance.Replace("ISA*", "IXA*")).Parse());
         }
