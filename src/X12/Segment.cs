@@ -128,7 +128,7 @@ namespace X12
             {
                 // A sub-field value must be an object array; anything else, including null, gives
                 // an empty element.
-                var  arr = value == null ? null : value as object[];
+                var arr = value as object[];
                 if (arr != null)
                 {
                     var items = new List<String>();
@@ -218,8 +218,7 @@ namespace X12
         public object Get(int num)
         {
             // Returns the stored text after conversion, not the original value.
-            string val = elements_[num - 1];
-            return val;
+            return elements_[num - 1];
         }
 
         public string asText

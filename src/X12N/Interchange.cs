@@ -77,8 +77,7 @@ namespace X12N
                 r.Set(12, X12Version);
                 // The control number is zero-padded to 9 digits, for example 42 becomes 000000042.
                 // ISA13 and IEA02 must carry the same value.
-                var cn = ControlNumber.ToString().PadLeft(9, '0');
-                r.Set(13, cn);
+                r.Set(13, ControlNumber.ToString().PadLeft(9, '0'));
                 r.Set(14, AcknowledgmentRequested ? "1" : "0");
                 r.Set(15, Production ? "P" : "T");
                 r.Set(16, SubelementSeparator + "");

@@ -36,8 +36,7 @@ namespace X12N
             SubElementSeparator = text[104];
             // Splitting on the terminator leaves a trailing empty piece when the text ends with
             // it. That piece becomes a segment with an empty tag.
-            var tmp = text.Split(new char[] { SegmentTerminator });
-            foreach (var l in tmp)
+            foreach (var l in text.Split(new char[] { SegmentTerminator }))
             {
                 // Each segment's Index equals its position in segments_, so Index can be passed to
                 // Skip as a start offset.

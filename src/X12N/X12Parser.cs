@@ -110,10 +110,8 @@ namespace X12N
                     if (Tag != "DTP")
                         return null;
 
-                    var rootName = Get(0);
                     var option = Get(2).Split(new[] { "-" }, StringSplitOptions.RemoveEmptyEntries);
-                    var list = option.Select(v => (DateTime?)DateTime.ParseExact(v, "yyyyMMdd", null)).ToArray();
-                    return list;
+                    return option.Select(v => (DateTime?)DateTime.ParseExact(v, "yyyyMMdd", null)).ToArray();
                 }
             }
             public String Tag = null;

@@ -197,9 +197,6 @@ namespace X12N
 
         private void ProcessLine(string line)
         {
-            // These sequences are lazy and never enumerated, so no slicing happens here.
-            var headerLine = Header2.Select(h => new KeyValuePair<string, string>(h, GetHeader2Value(line, h)));
-            var lineLine = LineHeader.Select(h => new KeyValuePair<string, string>(h, GetLineValue(line, h)));
             var csv = line.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries).ToList();
             // A row of six space-separated tokens, with a 13-character first token and a
             // 12-character second token, is treated as a claim's first header row.
@@ -234,10 +231,6 @@ namespace X12N
                 if (line.StartsWith(separator))
                 {
                     pdfStep = PdfSteps.BeforeLineSep;
-                }
-                else
-                {
-
                 }
             }
             else if (pdfStep == PdfSteps.BeforeLineSep)
