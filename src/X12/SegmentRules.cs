@@ -34,36 +34,36 @@ namespace X12
             get { return tag_; }
         }
 
-        public SegmentRules(String tag, params String[] datalength)
+        public SegmentRules(String tag, params String[] specs)
         {
             tag_ = tag;
-            rules_ = new ElementRule[datalength.Length];
-            for (int i = 0; i < datalength.Length; i++)
+            rules_ = new ElementRule[specs.Length];
+            for (int i = 0; i < specs.Length; i++)
             {
                 rules_[i] = new ElementRule();
                 // Comma, space and semicolon all separate parts, so "AN 4/9" parses like "AN,4/9";
                 // a doubled separator yields an empty part.
-                String[] da = datalength[i].Split(new Char[] { ',', ' ', ';'});
-                if (da.Length > 0)
+                String[] parts = specs[i].Split(new Char[] { ',', ' ', ';'});
+                if (parts.Length > 0)
                 {
-                    rules_[i].DataType = da[0].Trim();
+                    rules_[i].DataType = parts[0].Trim();
                 }
-                if (da.Length > 1)
+                if (parts.Length > 1)
                 {
                     // "2/15" gives min 2 and max 15; a single number such as "8" sets both min and
                     // max to 8.
-                    String[] Ra = da[1].Trim().Split(new Char[] { '/' });
-                    if (Ra.Length > 0)
+                    String[] range = parts[1].Trim().Split(new Char[] { '/' });
+                    if (range.Length > 0)
                     {
                         // A non-numeric range part throws here, failing the whole constructor.
-                        rules_[i].MinLength = Convert.ToInt32(Ra.First());
-                        rules_[i].MaxLength = Convert.ToInt32(Ra.Last());
+                        rules_[i].MinLength = Convert.ToInt32(range.First());
+                        rules_[i].MaxLength = Convert.ToInt32(range.Last());
                     }
                 }
-                if (da.Length > 2)
+                if (parts.Length > 2)
                 {
                     // The default is kept as text, e.g. "ZZ" from "ID-105,2/2,ZZ".
-                    rules_[i].DefaultValue = da[2];
+                    rules_[i].DefaultValue = parts[2];
                 }
             }
         }

@@ -186,13 +186,13 @@ namespace X12N
                     // CLP07 must be purely numeric and fit in a long, or the claim fails to parse.
                     ICN = Convert.ToInt64(CLP.Elements[6]);
                     var NM1QC = Segments.Where(s => s.Tag == "NM1" && s.Elements[0] == "QC").FirstOrDefault(); // Patient
-                    var NM1Q8 = Segments.Where(s => s.Tag == "NM1" && s.Elements[0] == "82").FirstOrDefault(); // Provider
+                    var NM182 = Segments.Where(s => s.Tag == "NM1" && s.Elements[0] == "82").FirstOrDefault(); // Provider
                     if (NM1QC == null) throw new Exception("Patient not found");
-                    if (NM1Q8 == null) throw new Exception("Provider not found");
+                    if (NM182 == null) throw new Exception("Provider not found");
                     ClientFirstName = NM1QC.Elements[3];
                     ClientLastName = NM1QC.Elements[2];
                     Medicaid = NM1QC.Elements[8];
-                    ProviderId = NM1Q8.Elements[8];
+                    ProviderId = NM182.Elements[8];
                     var MOA = Segments.Where(s => s.Tag == "MOA").FirstOrDefault(); // reference ids
                     if (MOA != null)
                         RemarkCodes.AddRange(MOA.Elements.Skip(2).Take(5).Where(s => s != "").ToList());

@@ -75,11 +75,11 @@ namespace X12N
 
         public class Transaction
         {
-            private List<Segment> init_;
+            private List<Segment> segments_;
             public List<Segment> Segments
             {
-                get { return init_; }
-                set { init_ = value; }
+                get { return segments_; }
+                set { segments_ = value; }
             }
 
             /// <summary>

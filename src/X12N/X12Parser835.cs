@@ -190,19 +190,19 @@ namespace X12N
         private bool IsHeader1Value(string line)
         {
             var trackNumber = GetHeader1Value(line, Header1[0]);
-            var patientNumber = GetHeader1Value(line, Header1[1]);
-            return !trackNumber.Contains(' ') && !patientNumber.Contains(' ')
-                && (trackNumber.Length == 13) && (patientNumber.Length == 12);
+            var memberId = GetHeader1Value(line, Header1[1]);
+            return !trackNumber.Contains(' ') && !memberId.Contains(' ')
+                && (trackNumber.Length == 13) && (memberId.Length == 12);
         }
 
         private void ProcessLine(string line)
         {
-            var csv = line.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries).ToList();
+            var tokens = line.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries).ToList();
             // A row of six space-separated tokens, with a 13-character first token and a
             // 12-character second token, is treated as a claim's first header row.
-            if ((csv.Count == 6) 
-                && (csv[0].Length == 13) 
-                && (csv[1].Length == 12))
+            if ((tokens.Count == 6) 
+                && (tokens[0].Length == 13) 
+                && (tokens[1].Length == 12))
             {
                 var name = GetHeader1Value(line, Header1[2]);
                 claim_ = new Claim()
@@ -412,14 +412,14 @@ namespace X12N
                         payment_.RemarkCodes = new List<string>();
                         if (!string.IsNullOrEmpty(s.Get(5).Trim()))
                         {
-                            var codes2 = s.Get(5).Split(SubElementSeparator);
+                            var originalCodes = s.Get(5).Split(SubElementSeparator);
                             // Split always returns at least one element, so this check passes for
                             // any non-empty value. A composite without a separator then makes
-                            // codes2[1] throw.
-                            if (codes2.Any())
+                            // originalCodes[1] throw.
+                            if (originalCodes.Any())
                             {
-                                payment_.OriginalProcedureCode = codes2[1];
-                                if (codes2.Length > 2) payment_.OriginalProcedureModifier = codes2[2];
+                                payment_.OriginalProcedureCode = originalCodes[1];
+                                if (originalCodes.Length > 2) payment_.OriginalProcedureModifier = originalCodes[2];
                             }
                         }
 
