@@ -1,5 +1,3 @@
-using X12;
-
 namespace X12N
 {
     public abstract class Envelop

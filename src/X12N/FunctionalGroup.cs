@@ -1,4 +1,3 @@
-using X12;
 using System;
 using System.Collections.Generic;
 

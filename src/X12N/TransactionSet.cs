@@ -1,7 +1,5 @@
-using X12;
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace X12N
 {

@@ -1,5 +1,3 @@
-using System;
-
 namespace X12N
 {
     /// <summary>

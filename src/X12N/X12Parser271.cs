@@ -37,7 +37,7 @@ namespace X12N
                 {
                     var r = new List<LockIn>();
                     var codes = new string[] {
-					    "SOURC - SOURCE"
+                        EligibilityBenefitBRecord.SOURCE
                     };
 
                     var list = EBRecords.Where(eb => codes.Contains(eb.ProgramCode)).ToList();
